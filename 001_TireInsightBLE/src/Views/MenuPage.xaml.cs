@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Plugin.SimpleAudioPlayer;
 using TireInsightBLE.Models;
 using Xamarin.Essentials;
 using TireInsightBLE.Droid;
