@@ -5,6 +5,8 @@ using Android.Support.V4.App;
 using TireInsightBLE.Interface;
 using TireInsightBLE.Droid;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TireInsightBLE.Droid.AndroidNotificationHelper))]
+
 namespace TireInsightBLE.Droid
 {
     public class AndroidNotificationHelper : IAndroidNotification

@@ -8,13 +8,10 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Content.Res;
 using Android.Runtime;
-using Android.Views;
 using Android.Widget;
 using Android.OS;
-using Android.Support.V4;
 
 using Android.Support.V4.App;
-using Android.Support.V4.Content;
 
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Essentials;
@@ -26,7 +23,8 @@ using TireInsightBLE.Droid;
 
 using Plugin.Permissions;
 using Plugin.Media;
-using Plugin.InputKit.Platforms.Droid;
+
+[assembly: Xamarin.Forms.Dependency(typeof(TireInsightBLE.Droid.MainActivity))]
 
 namespace TireInsightBLE.Droid
 {

@@ -9,6 +9,110 @@ namespace TireInsightBLE.Droid {
 	/// </summary>
 	public partial class Resource {
 		
+		public partial class Drawable {
+			
+			// aapt resource value: 0x7F020000
+			public const int a2 = 2130837504;
+			
+			// aapt resource value: 0x7F020001
+			public const int a4 = 2130837505;
+			
+			// aapt resource value: 0x7F020002
+			public const int about_32x32_c = 2130837506;
+			
+			// aapt resource value: 0x7F020003
+			public const int adda2 = 2130837507;
+			
+			// aapt resource value: 0x7F020004
+			public const int adda4 = 2130837508;
+			
+			// aapt resource value: 0x7F020005
+			public const int addc4 = 2130837509;
+			
+			// aapt resource value: 0x7F020006
+			public const int addc4a2 = 2130837510;
+			
+			// aapt resource value: 0x7F020007
+			public const int addc4a4 = 2130837511;
+			
+			// aapt resource value: 0x7F020008
+			public const int addc6 = 2130837512;
+			
+			// aapt resource value: 0x7F020009
+			public const int addm2 = 2130837513;
+			
+			// aapt resource value: 0x7F02000A
+			public const int bg = 2130837514;
+			
+			// aapt resource value: 0x7F02000B
+			public const int btn = 2130837515;
+			
+			// aapt resource value: 0x7F02000C
+			public const int c4a2 = 2130837516;
+			
+			// aapt resource value: 0x7F02000D
+			public const int c4a4 = 2130837517;
+			
+			// aapt resource value: 0x7F02000E
+			public const int c6_1 = 2130837518;
+			
+			// aapt resource value: 0x7F02000F
+			public const int car_32x32_c = 2130837519;
+			
+			// aapt resource value: 0x7F020010
+			public const int car_cub368x763 = 2130837520;
+			
+			// aapt resource value: 0x7F020011
+			public const int ex_32x32_c = 2130837521;
+			
+			// aapt resource value: 0x7F020012
+			public const int frame1 = 2130837522;
+			
+			// aapt resource value: 0x7F020013
+			public const int gear_32x32_c = 2130837523;
+			
+			// aapt resource value: 0x7F020014
+			public const int ic_stat_name = 2130837524;
+			
+			// aapt resource value: 0x7F020015
+			public const int learn_32x32_c = 2130837525;
+			
+			// aapt resource value: 0x7F020016
+			public const int lock_57x57 = 2130837526;
+			
+			// aapt resource value: 0x7F020017
+			public const int m2 = 2130837527;
+			
+			// aapt resource value: 0x7F020018
+			public const int title = 2130837528;
+			
+			// aapt resource value: 0x7F020019
+			public const int unlock_57x57 = 2130837529;
+			
+			static Drawable() {
+				Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Drawable() {
+			}
+		}
+		
+		public partial class Layout {
+			
+			// aapt resource value: 0x7F040000
+			public const int Tabbar = 2130968576;
+			
+			// aapt resource value: 0x7F040001
+			public const int Toolbar = 2130968577;
+			
+			static Layout() {
+				Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Layout() {
+			}
+		}
+		
 		public partial class Xml {
 			
 			// aapt resource value: 0x7F100000
@@ -26,6 +130,156 @@ namespace TireInsightBLE.Droid {
 		}
 		
 		public partial class Styleable {
+			
+			public static int[] ActionBar;
+			
+			public static int[] ActionBarLayout;
+			
+			public static int[] ActionMenuItemView;
+			
+			public static int[] ActionMenuView;
+			
+			public static int[] ActionMode;
+			
+			public static int[] ActivityChooserView;
+			
+			public static int[] AlertDialog;
+			
+			public static int[] AnimatedStateListDrawableCompat;
+			
+			public static int[] AnimatedStateListDrawableItem;
+			
+			public static int[] AnimatedStateListDrawableTransition;
+			
+			public static int[] AppBarLayout;
+			
+			public static int[] AppBarLayoutStates;
+			
+			public static int[] AppBarLayout_Layout;
+			
+			public static int[] AppCompatImageView;
+			
+			public static int[] AppCompatSeekBar;
+			
+			public static int[] AppCompatTextHelper;
+			
+			public static int[] AppCompatTextView;
+			
+			public static int[] AppCompatTheme;
+			
+			public static int[] BottomAppBar;
+			
+			public static int[] BottomNavigationView;
+			
+			public static int[] BottomSheetBehavior_Layout;
+			
+			public static int[] ButtonBarLayout;
+			
+			public static int[] CardView;
+			
+			public static int[] Chip;
+			
+			public static int[] ChipGroup;
+			
+			public static int[] CollapsingToolbarLayout;
+			
+			public static int[] CollapsingToolbarLayout_Layout;
+			
+			public static int[] ColorStateListItem;
+			
+			public static int[] CompoundButton;
+			
+			public static int[] CoordinatorLayout;
+			
+			public static int[] CoordinatorLayout_Layout;
+			
+			public static int[] DesignTheme;
+			
+			public static int[] DrawerArrowToggle;
+			
+			public static int[] FloatingActionButton;
+			
+			public static int[] FloatingActionButton_Behavior_Layout;
+			
+			public static int[] FlowLayout;
+			
+			public static int[] FontFamily;
+			
+			public static int[] FontFamilyFont;
+			
+			public static int[] ForegroundLinearLayout;
+			
+			public static int[] GradientColor;
+			
+			public static int[] GradientColorItem;
+			
+			public static int[] ItemsViewRendererTheme;
+			
+			public static int[] LinearLayoutCompat;
+			
+			public static int[] LinearLayoutCompat_Layout;
+			
+			public static int[] ListPopupWindow;
+			
+			public static int[] MaterialButton;
+			
+			public static int[] MaterialCardView;
+			
+			public static int[] MaterialComponentsTheme;
+			
+			public static int[] MenuGroup;
+			
+			public static int[] MenuItem;
+			
+			public static int[] MenuView;
+			
+			public static int[] NavigationView;
+			
+			public static int[] PopupWindow;
+			
+			public static int[] PopupWindowBackgroundState;
+			
+			public static int[] RecycleListView;
+			
+			public static int[] RecyclerView;
+			
+			public static int[] ScrimInsetsFrameLayout;
+			
+			public static int[] ScrollingViewBehavior_Layout;
+			
+			public static int[] ScrollViewRendererTheme;
+			
+			public static int[] SearchView;
+			
+			public static int[] Snackbar;
+			
+			public static int[] SnackbarLayout;
+			
+			public static int[] Spinner;
+			
+			public static int[] StateListDrawable;
+			
+			public static int[] StateListDrawableItem;
+			
+			public static int[] SwitchCompat;
+			
+			public static int[] TabItem;
+			
+			public static int[] TabLayout;
+			
+			public static int[] TextAppearance;
+			
+			public static int[] TextInputLayout;
+			
+			public static int[] ThemeEnforcement;
+			
+			public static int[] Toolbar;
+			
+			public static int[] View;
+			
+			public static int[] ViewBackgroundHelper;
+			
+			public static int[] ViewStubCompat;
 			
 			static Styleable() {
 				ActionBar = new int[] {

@@ -2,6 +2,8 @@ using Android.App;
 using Android.Widget;
 using TireInsightBLE.Interface;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TireInsightBLE.Droid.ToastMsg))]
+
 namespace TireInsightBLE.Droid
 {
     /// <summary>
