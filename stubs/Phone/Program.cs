@@ -1,0 +1,99 @@
+// The stand-in phone: it plays Android for the app. It starts the activity marked MainLauncher,
+// runs the main thread, prints the shown screen as text and reads one command a line (see
+// shared/stand-ins.md and the README).
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using Android.App;
+using Android.OS;
+using Org.Altbeacon.Beacon;
+using Plugin.BluetoothLE;
+using Xamarin.Forms;
+
+namespace Phone
+{
+    public static class Program
+    {
+        public static int Main()
+        {
+            MainLooper.Prepare();
+            Type launcher = Assembly.Load("TireInsightBLE.Droid").GetTypes()
+                .First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+            ActivityManager.StartActivity(launcher);
+            var screen = new Screen();
+            screen.Settle();
+            screen.Print();
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0)
+                {
+                    continue;
+                }
+                Console.WriteLine("> " + line);
+                string reply = Run(screen, line.Split(' ', 2)[0], line.Contains(' ') ? line.Split(' ', 2)[1].Trim() : "");
+                if (reply != null)
+                {
+                    Console.WriteLine(reply);
+                }
+                screen.Settle();
+                screen.Print();
+            }
+            return 0;
+        }
+
+        /// <summary>Runs one command on the main thread; returns what the phone says back, if anything.</summary>
+        private static string Run(Screen screen, string command, string args)
+        {
+            string[] words = args.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (screen.WaitsForUser() && "tap set drag menu tab".Split(' ').Contains(command))
+            {
+                return "a dialog is open: answer it first";
+            }
+            switch (command)
+            {
+                case "show":
+                    return null;
+                case "tap":
+                    return screen.Tap(args);
+                case "set":
+                    return screen.Set(words[0], double.Parse(words[1], CultureInfo.InvariantCulture));
+                case "drag":
+                    return screen.Drag(words[0], double.Parse(words[1], CultureInfo.InvariantCulture), double.Parse(words[2], CultureInfo.InvariantCulture));
+                case "answer":
+                    return screen.Answer(args.Length == 0 ? null : args);
+                case "menu":
+                    return screen.OpenMenu();
+                case "back":
+                    return screen.Back();
+                case "tab":
+                    return screen.ShowTab(int.Parse(args, CultureInfo.InvariantCulture));
+                case "beacon":
+                    return Beacon(words);
+                case "bluetooth":
+                    CrossBleAdapter.Current.SetAdapterState(args == "on");
+                    return null;
+                case "wait":
+                    MainLooper.Wait(TimeSpan.FromSeconds(double.Parse(args, CultureInfo.InvariantCulture)), screen.WaitsForUser);
+                    return null;
+                default:
+                    return "unknown command: " + command;
+            }
+        }
+
+        // An advertisement reaches the app only while the phone's Bluetooth is on.
+        private static string Beacon(string[] words)
+        {
+            if (CrossBleAdapter.Current.Status != AdapterStatus.PoweredOn)
+            {
+                return "bluetooth is off: nothing received";
+            }
+            byte[] data = Convert.FromHexString(words[1]);
+            int rssi = words.Length > 2 ? int.Parse(words[2], CultureInfo.InvariantCulture) : -60;
+            BeaconManager.OnAdvertisement(words[0].ToUpperInvariant(), data, rssi);
+            return null;
+        }
+    }
+}
