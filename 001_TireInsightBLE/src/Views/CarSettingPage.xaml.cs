@@ -139,8 +139,8 @@ namespace TireInsightBLE.Views
             for (int n = 0; n < AppData.tireID.Length; n++)
             {
                 wheelData[n, (int)CarSettingDataList.TemperatureValue] = AppData.limitTemperature[n, 0];
-                wheelData[n, (int)CarSettingDataList.HighPressureLimitationValue] = AppData.limitPressure[n, 1];
-                wheelData[n, (int)CarSettingDataList.LowPressureLimitationValue] = AppData.limitPressure[n, 0];
+                wheelData[n, (int)CarSettingDataList.HighPressureLimitationValue] = AppData.limitPressure[n, 0];
+                wheelData[n, (int)CarSettingDataList.LowPressureLimitationValue] = AppData.limitPressure[n, 1];
             }
 
             TempUnit = AppData.nowTemperatureUnit;
