@@ -3,6 +3,7 @@
 // shared/stand-ins.md and the README).
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Android.App;
@@ -18,6 +19,8 @@ namespace Phone
         public static int Main()
         {
             MainLooper.Prepare();
+            // Android gives every app its data folder.
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify));
             Type launcher = Assembly.Load("TireInsightBLE.Droid").GetTypes()
                 .First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             ActivityManager.StartActivity(launcher);
