@@ -107,7 +107,7 @@ namespace TireInsightBLE.Tests
             using var phone = new PhoneSession();
             string output = phone.Run(LearnCar.Concat(new[]
             {
-                "tab 3", "tap carImage", "drag boxViewsList[0] 216 1", "drag boxViewsList[1] -216 1", "tap btnSave", "tab 1", "tab 3"
+                "tab 3", "tap carImage", "drag boxViewsList[0] 216 0", "drag boxViewsList[1] -216 0", "tap btnSave", "tab 1", "tab 3"
             }).ToArray());
 
             string saved = After(output, "tap btnSave");

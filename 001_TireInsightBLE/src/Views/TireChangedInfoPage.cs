@@ -278,7 +278,7 @@ namespace TireInsightBLE.Views
             }
             for (int i = 0; i < AppData.WheelNumber; i++)
             {
-                if (translationX[i] != OriginalCoordinate && translationY[i] != OriginalCoordinate)
+                if (translationX[i] != OriginalCoordinate || translationY[i] != OriginalCoordinate)
                 {
                     double checkX = positionX[i] + translationX[i];
                     double checkY = positionY[i] + translationY[i];
