@@ -21,9 +21,34 @@ namespace Xamarin.Forms.Platform.Android
         public static int TabLayoutResource { get; set; }
         public static int ToolbarResource { get; set; }
 
+        /// <summary>
+        /// Like the renderers that Android gives every page of the app (each tab, each page of a
+        /// navigation stack, the flyout's menu), every element in the app's tree is on the platform.
+        /// </summary>
         protected void LoadApplication(Application application)
         {
+            application.DescendantAdded += (sender, e) => EnablePlatform(e.Element);
+            application.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(Application.MainPage))
+                {
+                    EnablePlatform(application);
+                }
+            };
+            EnablePlatform(application);
             application.SendStart();
+        }
+
+        internal static void EnablePlatform(Element element)
+        {
+            if (element is VisualElement visual)
+            {
+                visual.IsPlatformEnabled = true;
+            }
+            foreach (Element child in ((IElementController)element).LogicalChildren.ToList())
+            {
+                EnablePlatform(child);
+            }
         }
     }
 }

@@ -48,7 +48,7 @@ namespace Android.OS
         /// </summary>
         public static void RunUntilIdle(Func<bool> waitsForUser)
         {
-            DateTime giveUp = DateTime.UtcNow.AddSeconds(30);
+            DateTime giveUp = DateTime.UtcNow.AddSeconds(10);
             while (true)
             {
                 Action next = null;

@@ -9,6 +9,7 @@ using Activity = Android.App.Activity;
 using ActivityManager = Android.App.ActivityManager;
 using Android.OS;
 using Rg.Plugins.Popup.Services;
+using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -43,17 +44,13 @@ namespace Phone
                 }
                 var appearing = chain.Where(p => !shown.Contains(p)).ToList();
                 shown = chain;
-                foreach (Page page in chain)
-                {
-                    EnablePlatform(page);
-                }
                 foreach (Page page in appearing)
                 {
                     page.SendAppearing();
                 }
                 foreach (Page page in chain)
                 {
-                    EnablePlatform(page);
+                    FormsAppCompatActivity.EnablePlatform(page);
                     page.Layout(new Rectangle(0, 0, Width, Height));
                     ForceLayout(page);
                 }
@@ -116,14 +113,6 @@ namespace Phone
                 {
                     yield return descendant;
                 }
-            }
-        }
-
-        private static void EnablePlatform(Page page)
-        {
-            foreach (VisualElement element in Descendants(page).OfType<VisualElement>().Where(e => !e.IsPlatformEnabled))
-            {
-                element.IsPlatformEnabled = true;
             }
         }
 
