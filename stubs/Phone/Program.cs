@@ -36,7 +36,15 @@ namespace Phone
                     continue;
                 }
                 Console.WriteLine("> " + line);
-                string reply = Run(screen, line.Split(' ', 2)[0], line.Contains(' ') ? line.Split(' ', 2)[1].Trim() : "");
+                string reply;
+                try
+                {
+                    reply = Run(screen, line.Split(' ', 2)[0], line.Contains(' ') ? line.Split(' ', 2)[1].Trim() : "");
+                }
+                catch (CommandException e)
+                {
+                    reply = e.Message;
+                }
                 if (reply != null)
                 {
                     Console.WriteLine(reply);
@@ -62,9 +70,9 @@ namespace Phone
                 case "tap":
                     return screen.Tap(args);
                 case "set":
-                    return screen.Set(words[0], double.Parse(words[1], CultureInfo.InvariantCulture));
+                    return screen.Set(Word(words, 0), Number(words, 1));
                 case "drag":
-                    return screen.Drag(words[0], double.Parse(words[1], CultureInfo.InvariantCulture), double.Parse(words[2], CultureInfo.InvariantCulture));
+                    return screen.Drag(Word(words, 0), Number(words, 1), Number(words, 2));
                 case "answer":
                     return screen.Answer(args.Length == 0 ? null : args);
                 case "menu":
@@ -72,14 +80,14 @@ namespace Phone
                 case "back":
                     return screen.Back();
                 case "tab":
-                    return screen.ShowTab(int.Parse(args, CultureInfo.InvariantCulture));
+                    return screen.ShowTab((int)Number(words, 0));
                 case "beacon":
                     return Beacon(words);
                 case "bluetooth":
                     CrossBleAdapter.Current.SetAdapterState(args == "on");
                     return null;
                 case "wait":
-                    MainLooper.Wait(TimeSpan.FromSeconds(double.Parse(args, CultureInfo.InvariantCulture)), screen.WaitsForUser);
+                    MainLooper.Wait(TimeSpan.FromSeconds(Number(words, 0)), screen.WaitsForUser);
                     return null;
                 default:
                     return "unknown command: " + command;
@@ -89,14 +97,41 @@ namespace Phone
         // An advertisement reaches the app only while the phone's Bluetooth is on.
         private static string Beacon(string[] words)
         {
+            string address = Word(words, 0);
+            byte[] data;
+            try
+            {
+                data = Convert.FromHexString(Word(words, 1));
+            }
+            catch (FormatException)
+            {
+                throw new CommandException("not hex: " + words[1]);
+            }
+            int rssi = words.Length > 2 ? (int)Number(words, 2) : -60;
             if (CrossBleAdapter.Current.Status != AdapterStatus.PoweredOn)
             {
                 return "bluetooth is off: nothing received";
             }
-            byte[] data = Convert.FromHexString(words[1]);
-            int rssi = words.Length > 2 ? int.Parse(words[2], CultureInfo.InvariantCulture) : -60;
-            BeaconManager.OnAdvertisement(words[0].ToUpperInvariant(), data, rssi);
+            BeaconManager.OnAdvertisement(address.ToUpperInvariant(), data, rssi);
             return null;
+        }
+
+        private static string Word(string[] words, int index)
+        {
+            return index < words.Length ? words[index] : throw new CommandException("missing argument " + (index + 1));
+        }
+
+        private static double Number(string[] words, int index)
+        {
+            return double.TryParse(Word(words, index), NumberStyles.Float, CultureInfo.InvariantCulture, out double number)
+                ? number : throw new CommandException("not a number: " + words[index]);
+        }
+
+        private class CommandException : Exception
+        {
+            public CommandException(string message) : base(message)
+            {
+            }
         }
     }
 }
