@@ -29,17 +29,9 @@ namespace Org.Altbeacon.Beacon
             this.value = value;
         }
 
-        /// <summary>A UUID with dashes, a 0x hex string or a decimal number.</summary>
+        /// <summary>A UUID, with dashes.</summary>
         public static Identifier Parse(string text)
         {
-            if (text.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
-            {
-                return FromBytes(HexBytes(text.Substring(2)));
-            }
-            if (int.TryParse(text, NumberStyles.None, CultureInfo.InvariantCulture, out int number))
-            {
-                return FromBytes(new[] { (byte)(number >> 8), (byte)number });
-            }
             return FromBytes(HexBytes(text.Replace("-", "")));
         }
 
@@ -81,12 +73,11 @@ namespace Org.Altbeacon.Beacon
 
     public class Beacon
     {
-        internal Beacon(IList<Identifier> identifiers, string bluetoothAddress, int rssi, int txPower)
+        internal Beacon(IList<Identifier> identifiers, string bluetoothAddress, int rssi)
         {
             Identifiers = identifiers;
             BluetoothAddress = bluetoothAddress;
             Rssi = rssi;
-            TxPower = txPower;
         }
 
         internal IList<Identifier> Identifiers { get; }
@@ -95,7 +86,6 @@ namespace Org.Altbeacon.Beacon
         public Identifier Id3 => Identifiers.ElementAtOrDefault(2);
         public string BluetoothAddress { get; }
         public int Rssi { get; }
-        public int TxPower { get; }
     }
 
     public class Region
@@ -125,7 +115,7 @@ namespace Org.Altbeacon.Beacon
 
         /// <summary>
         /// Reads a layout such as "m:2-3=0215,i:4-19,p:24-24": m a byte range that must hold the
-        /// given hex value, i an identifier's bytes, p the calibrated power byte.
+        /// given hex value, i an identifier's bytes, p the calibrated power byte (which must be there).
         /// </summary>
         public BeaconParser SetBeaconLayout(string layout)
         {
@@ -163,8 +153,7 @@ namespace Org.Altbeacon.Beacon
                 return null;
             }
             var ids = identifiers.Select(i => Identifier.FromBytes(data.Skip(i.Start).Take(i.End - i.Start + 1).ToArray())).ToList();
-            int txPower = power.HasValue ? (sbyte)data[power.Value.Start] : 0;
-            return new Beacon(ids, bluetoothAddress, rssi, txPower);
+            return new Beacon(ids, bluetoothAddress, rssi);
         }
     }
 

@@ -57,15 +57,15 @@ namespace Xamarin.Forms
 {
     public static class Forms
     {
-        public static bool IsInitialized { get; private set; }
+        private static bool initialized;
 
         public static void Init(Context activity, Bundle bundle)
         {
-            if (IsInitialized)
+            if (initialized)
             {
                 return;
             }
-            IsInitialized = true;
+            initialized = true;
             Device.PlatformServices = new PlatformServices();
             Device.Info = new PhoneDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);

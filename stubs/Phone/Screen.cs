@@ -8,6 +8,7 @@ using System.Reflection;
 using Activity = Android.App.Activity;
 using ActivityManager = Android.App.ActivityManager;
 using Android.OS;
+using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms;
@@ -66,41 +67,33 @@ namespace Phone
         private static List<Page> Chain()
         {
             var chain = new List<Page>();
-            if (!ActivityManager.Activities.Any(a => a is Xamarin.Forms.Platform.Android.FormsAppCompatActivity))
+            if (ActivityManager.Activities.Any(a => a is FormsAppCompatActivity))
             {
-                return chain;
+                AddShown(Application.Current.MainPage, chain);
+                chain.AddRange(PopupNavigation.PopupStack);
             }
-            Page page = Application.Current?.MainPage;
-            while (page != null)
-            {
-                chain.Add(page);
-                switch (page)
-                {
-                    case NavigationPage navigation:
-                        page = navigation.CurrentPage;
-                        break;
-                    case MasterDetailPage flyout:
-                        chain.AddRange(DetailChain(flyout.Detail));
-                        page = flyout.IsPresented ? flyout.Master : null;
-                        break;
-                    case TabbedPage tabs:
-                        page = tabs.CurrentPage;
-                        break;
-                    default:
-                        page = null;
-                        break;
-                }
-            }
-            chain.AddRange(PopupNavigation.PopupStack);
             return chain;
         }
 
-        private static IEnumerable<Page> DetailChain(Page page)
+        private static void AddShown(Page page, List<Page> chain)
         {
-            while (page != null)
+            if (page == null)
             {
-                yield return page;
-                page = page is NavigationPage navigation ? navigation.CurrentPage : page is TabbedPage tabs ? tabs.CurrentPage : null;
+                return;
+            }
+            chain.Add(page);
+            switch (page)
+            {
+                case NavigationPage navigation:
+                    AddShown(navigation.CurrentPage, chain);
+                    break;
+                case TabbedPage tabs:
+                    AddShown(tabs.CurrentPage, chain);
+                    break;
+                case MasterDetailPage flyout:
+                    AddShown(flyout.Detail, chain);
+                    AddShown(flyout.IsPresented ? flyout.Master : null, chain);
+                    break;
             }
         }
 
@@ -147,16 +140,17 @@ namespace Phone
             {
                 Console.WriteLine("tabs: " + string.Join(" | ", tabs.Children.Select((p, i) => (i + 1) + " " + p.Title + (p == tabs.CurrentPage ? "*" : ""))));
             }
-            Page top = shown.LastOrDefault(p => !(p is Rg.Plugins.Popup.Pages.PopupPage) && !(p is IPageContainer<Page>) && !(p is MasterDetailPage));
-            foreach (Page page in shown.Where(p => p == top || p is Rg.Plugins.Popup.Pages.PopupPage))
+            Page top = shown.LastOrDefault(p => !(p is PopupPage) && !(p is IPageContainer<Page>) && !(p is MasterDetailPage));
+            foreach (Page page in shown.Where(p => p == top || p is PopupPage))
             {
                 if (page != top)
                 {
                     Console.WriteLine("popup: " + page.GetType().Name);
                 }
-                PrintElements(page, page, FieldNames(page));
+                PrintElements(page, FieldNames(page));
             }
-            foreach (Dialogs.Dialog dialog in Dialogs.Shown.Skip(Dialogs.Shown.Count - 1))
+            Dialogs.Dialog dialog = Dialogs.Shown.LastOrDefault();
+            if (dialog != null)
             {
                 Console.WriteLine((dialog.IsPrompt ? "prompt: " : "dialog: ") + Quote(dialog.Title) + " " + Quote(dialog.Message)
                     + string.Concat(dialog.Buttons.Select(b => " [" + b + "]")));
@@ -191,7 +185,7 @@ namespace Phone
             return names;
         }
 
-        private void PrintElements(Page page, Element element, Dictionary<object, string> names)
+        private void PrintElements(Element element, Dictionary<object, string> names)
         {
             foreach (Element child in ((IElementController)element).LogicalChildren.ToList())
             {
@@ -203,15 +197,15 @@ namespace Phone
                 bool container = child is Layout && !(child is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
                 if (child is ListView list)
                 {
-                    PrintListItems(list, name ?? "list", names);
+                    PrintListItems(list, name ?? "list");
                 }
                 else if (child is CarouselView carousel)
                 {
-                    PrintCarouselItems(carousel, name ?? "carousel", names);
+                    PrintCarouselItems(carousel, name ?? "carousel");
                 }
                 else if (container)
                 {
-                    PrintElements(page, child, names);
+                    PrintElements(child, names);
                 }
                 else if (child is View view)
                 {
@@ -220,7 +214,7 @@ namespace Phone
             }
         }
 
-        private void PrintListItems(ListView list, string name, Dictionary<object, string> names)
+        private void PrintListItems(ListView list, string name)
         {
             var cells = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
             for (int i = 0; i < cells.Count; i++)
@@ -232,7 +226,7 @@ namespace Phone
             }
         }
 
-        private void PrintCarouselItems(CarouselView carousel, string name, Dictionary<object, string> names)
+        private void PrintCarouselItems(CarouselView carousel, string name)
         {
             int i = 0;
             foreach (object item in carousel.ItemsSource ?? new object[0])
