@@ -84,12 +84,7 @@ namespace TireInsightBLE.Tests
         public void SavedPressureLimitsComeBackAsSaved(string vehicle)
         {
             using var phone = new PhoneSession();
-            string[] learn = vehicle == "Car" ? LearnCar : new[]
-            {
-                "tap btnNewVehicle", "tap newVehicleView[0]", "wait 1", "tap btnManual", "answer OK",
-                "tap btnId[0]", "answer F11A2B3", "tap btnStore", "answer Default picture", "answer My bike", "answer Later"
-            };
-            string output = phone.Run(learn.Concat(new[]
+            string output = phone.Run((vehicle == "Car" ? LearnCar : LearnBike).Concat(new[]
             {
                 "tab 2", "tap lockBtn", "tap unitpsi", "tap lowPressureBtn", "answer 30", "tap highPressureBtn", "answer 40",
                 "tap btnSave", "tab 1", "tab 2", "tap lockBtn", "tap btnSave"

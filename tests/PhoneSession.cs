@@ -19,6 +19,14 @@ namespace TireInsightBLE.Tests
             "tap btnStore", "answer Default picture", "answer My car", "answer Later"
         };
 
+        /// <summary>A new motorcycle whose two tyres are learned by hand, saved as "My bike".</summary>
+        public static readonly string[] LearnBike =
+        {
+            "tap btnNewVehicle", "tap newVehicleView[0]", "wait 1", "tap btnManual", "answer OK",
+            "tap btnId[0]", "answer F11A2B3", "tap btnId[1]", "answer F20ABCD",
+            "tap btnStore", "answer Default picture", "answer My bike", "answer Later"
+        };
+
         // Beacons of the two learned tyres: 250 kPa and 30 °C, then 400 kPa and 25 °C.
         public const string Tyre0 = "beacon AA:BB:CC:DD:EE:F1 4C000215B54ADC0067F911D996690800200C9A66A2B3C664C5";
         public const string Tyre1 = "beacon AA:BB:CC:DD:EE:F2 4C000215B54ADC0067F911D996690800200C9A66ABCD41A0C5";

@@ -27,12 +27,13 @@ namespace TireInsightBLE.Tests
         public void AMotorcycleTyreMatchesAllSevenIdCharactersAndIsMarkedOutsideItsLimits()
         {
             using var phone = new PhoneSession();
-            string output = phone.Run("tap btnNewVehicle", "tap newVehicleView[0]", "wait 1", "tap btnManual", "answer OK",
-                "tap btnId[0]", "answer F11A2B3", "tap btnId[1]", "answer F20ABCD", "tap btnStore", "answer Default picture", "answer My bike", "answer Later",
+            string output = phone.Run(LearnBike.Concat(new[]
+            {
                 // 250 kPa at 85 °C, then 100 kPa at 30 °C; a beacon of another sensor
                 "beacon AA:BB:CC:DD:EE:F1 4C000215B54ADC0067F911D996690800200C9A66A2B3FD64C5", "wait 1",
                 "beacon AA:BB:CC:DD:EE:F2 4C000215B54ADC0067F911D996690800200C9A66ABCD4628C5", "wait 1",
-                "beacon AA:BB:CC:DD:EE:F3 4C000215B54ADC0067F911D996690800200C9A66ABCD4664C5", "wait 1");
+                "beacon AA:BB:CC:DD:EE:F3 4C000215B54ADC0067F911D996690800200C9A66ABCD4664C5", "wait 1"
+            }).ToArray());
 
             Assert.Contains("lbResult[0] \"250 kPa\\n85 °C\" [red]", After(output, "wait 1", 2));
             Assert.Contains("lbResult[1] \"100 kPa\\n30 °C\" [red]", After(output, "wait 1", 3));
