@@ -145,7 +145,7 @@ namespace TireInsightBLE.Tests
         public void TheVehicleTakesANewNameAndPicture()
         {
             using var phone = new PhoneSession();
-            string picture = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "phone-picture.png");
+            string picture = System.IO.Path.Combine(System.IO.Directory.CreateTempSubdirectory("gallery").FullName, "car.png");
             System.IO.File.WriteAllBytes(picture, new byte[] { 0x89, 0x50, 0x4E, 0x47 });
             string output = phone.Run(LearnCar.Concat(new[]
             {

@@ -47,13 +47,13 @@ namespace TireInsightBLE.Tests
             using Process process = Process.Start(start);
             process.StandardInput.Write(string.Join("\n", commands) + "\n");
             process.StandardInput.Close();
+            var output = process.StandardOutput.ReadToEndAsync();
             var error = process.StandardError.ReadToEndAsync();
-            string output = process.StandardOutput.ReadToEnd();
             if (!process.WaitForExit(120_000))
             {
-                process.Kill();
+                process.Kill(true);
             }
-            return output + error.Result;
+            return output.Result + error.Result;
         }
 
         public string Run(params string[] commands)
