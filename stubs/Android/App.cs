@@ -352,7 +352,11 @@ namespace Android.App
 
         internal void Cancel(int id)
         {
-            shown.Remove(id);
+            if (shown.TryGetValue(id, out Notification notification))
+            {
+                shown.Remove(id);
+                Console.WriteLine("notification removed: " + notification.Title);
+            }
         }
     }
 

@@ -109,12 +109,9 @@ namespace Phone
             }
         }
 
+        /// <summary>Lays out each layout again, top down, so that what changed inside it takes its place.</summary>
         private static void ForceLayout(Element element)
         {
-            if (element is VisualElement visual && !(element is Page) && visual.Width > 0)
-            {
-                visual.Layout(visual.Bounds);
-            }
             if (element is Layout layout)
             {
                 layout.ForceLayout();
