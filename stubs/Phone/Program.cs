@@ -36,10 +36,11 @@ namespace Phone
                     continue;
                 }
                 Console.WriteLine("> " + line);
+                string[] parts = line.Split(' ', 2);
                 string reply;
                 try
                 {
-                    reply = Run(screen, line.Split(' ', 2)[0], line.Contains(' ') ? line.Split(' ', 2)[1].Trim() : "");
+                    reply = Run(screen, parts[0], parts.Length > 1 ? parts[1].Trim() : "");
                 }
                 catch (CommandException e)
                 {
