@@ -73,6 +73,23 @@ namespace TireInsightBLE.Tests
             Assert.Contains("listView[1] \"a2.png Second car\"", garage);
         }
 
+        [Fact]
+        public void AVehicleNameLeftEmptyIsAskedForAgain()
+        {
+            using var phone = new PhoneSession();
+            string output = phone.Run(LearnCar.Take(11).Concat(new[]
+            {
+                "answer \"\"", "answer OK", "answer My car", "answer Later",
+                "tab 2", "tap lockBtn", "tap btnCarName", "answer \"\"", "answer OK", "answer", "show"
+            }).ToArray());
+
+            Assert.Contains("dialog: \"Warning\" \"Must not be empty\"", After(output, "answer \"\""));
+            Assert.Contains("prompt: \"Vehicle name\"", After(output, "answer OK", 2));
+            Assert.Contains("dialog: \"Warning\" \"Must not be empty\"", After(output, "answer \"\"", 2));
+            Assert.Contains("prompt: \"\" \"Enter the vehicle's name\"", After(output, "answer OK", 3));
+            Assert.Contains("Label carName \"My car\"", After(output, "show"));
+        }
+
         [Theory]
         [InlineData("de_DE.UTF-8", "Neues Fahrzeug")]
         [InlineData("fr_FR.UTF-8", "New vehicle")]

@@ -75,7 +75,7 @@ namespace Phone
                 case "drag":
                     return screen.Drag(Word(words, 0), Number(words, 1), Number(words, 2));
                 case "answer":
-                    return screen.Answer(args.Length == 0 ? null : args);
+                    return screen.Answer(args.Length == 0 ? null : args == "\"\"" ? "" : args);
                 case "menu":
                     return screen.OpenMenu();
                 case "back":
