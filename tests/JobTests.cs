@@ -39,7 +39,8 @@ namespace TireInsightBLE.Tests
         {
             using var phone = new PhoneSession();
             string output = phone.Run("tap btnNewVehicle", "tap newVehicleView[1]", "wait 1", "tap btnDeflation", "answer OK",
-                "tap btnId[1]", "wait 2", Tyre0, "wait 1");
+                "tap btnId[1]", "wait 2", Tyre0, "wait 1", "answer OK",
+                "tap btnId[0]", "tap btnLeave", "answer OK", "tap btnManual", "answer OK", "tap btnStore");
 
             string counting = After(output, "wait 2");
             Assert.Equal(2, counting.Split("vibrate: 200 ms").Length - 1);
@@ -47,6 +48,7 @@ namespace TireInsightBLE.Tests
             string learned = After(output, "wait 1", 2);
             Assert.Contains("lbResult[1] \"1A2B3\"", learned);
             Assert.Contains("dialog: \"Tyre ID updated\" \"1A2B3\"", learned);
+            Assert.Contains("dialog: \"Vehicle picture\"", After(output, "tap btnStore"));
         }
 
         [Fact]

@@ -549,6 +549,7 @@ namespace TireInsightBLE.Views
                 await DisplayAlert(MultiLanguage.mainLan[9], MultiLanguage.mainLan[91], MultiLanguage.mainLan[12]);
                 return;
             }
+            btnInsertFlag = false;                                  // no ValueChanged clears it when the value stays the same
         }
         /// <summary>
         /// 壓力：低壓
@@ -625,6 +626,7 @@ namespace TireInsightBLE.Views
                 await DisplayAlert(MultiLanguage.mainLan[9], MultiLanguage.mainLan[90], MultiLanguage.mainLan[12]);
                 return;
             }
+            btnInsertFlag = false;                                  // no ValueChanged clears it when the value stays the same
         }
         /// <summary>
         /// 壓力：高壓
@@ -701,6 +703,7 @@ namespace TireInsightBLE.Views
                 await DisplayAlert(MultiLanguage.mainLan[9], MultiLanguage.mainLan[90], MultiLanguage.mainLan[12]);
                 return;
             }
+            btnInsertFlag = false;                                  // no ValueChanged clears it when the value stays the same
         }
         /// <summary>
         /// 溫度SLIDER調整時執行
@@ -782,6 +785,10 @@ namespace TireInsightBLE.Views
                 }
                 AppData.nowTemperatureUnit = TemperatureUnitList.UnitC;
                 AppData.nowPressureUnit = PressureUnitList.Kpa;
+            }
+            else
+            {
+                return;
             }
             ListViewItem itemTemp = new ListViewItem();
             DataBaseOper.StoreData(ref itemTemp);
@@ -1005,7 +1012,7 @@ namespace TireInsightBLE.Views
                     List<ListViewItem> itemTemps = await App.Database.GetListViewItemAsync();
                     itemTemps.ForEach(id =>
                     {
-                        if (id.Name == name)
+                        if (id.Name == name && id.ID != AppData.ID)
                         {
                             nameConflict = true;
                         }

@@ -11,7 +11,7 @@ namespace TireInsightBLE.Views
     public partial class GaragePage : ContentPage
     {
         private const int DefaultIdNum = 0;
-        private static bool deleteFlag = false;
+        private bool deleteFlag = false;
         private static int maxID = 0;
         private readonly List<CarouselViewItem> carouselViewItems;
 

@@ -148,6 +148,7 @@ namespace TireInsightBLE.Views
             carImage.Aspect = Aspect.Fill;
             Content = TireChangedLayout(AppData.WheelNumber);
             // Save current sensor id
+            currentResult.Clear();
             foreach (Button btnResult in btnResultList)
             {
                 currentResult.Add(btnResult.Text);
@@ -347,6 +348,8 @@ namespace TireInsightBLE.Views
                 boxViewsList[i].TranslationY = OriginalCoordinate;
                 btnTireList[i].TranslationX = OriginalCoordinate;
                 btnTireList[i].TranslationY = OriginalCoordinate;
+                xCordinate[i] = OriginalCoordinate;
+                yCordinate[i] = OriginalCoordinate;
             }
         }
 

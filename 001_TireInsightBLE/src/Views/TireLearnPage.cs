@@ -573,7 +573,7 @@ namespace TireInsightBLE.Views
                         {
                             if (Device.RuntimePlatform == Device.Android)
                             {
-                                await Xamarin.Essentials.Permissions.RequestAsync<StorageRead>();
+                                storageStatus = await Xamarin.Essentials.Permissions.RequestAsync<StorageRead>();
                                 if (storageStatus != PermissionStatus.Granted)
                                 {
                                     var result = await DisplayAlert(MultiLanguage.mainLan[(int)ConstantText.MainText.AddPictureLocal], MultiLanguage.mainLan[(int)ConstantText.MainText.Permission_NoRead], MultiLanguage.mainLan[(int)ConstantText.MainText.YES], MultiLanguage.mainLan[(int)ConstantText.MainText.NO]);
@@ -590,11 +590,11 @@ namespace TireInsightBLE.Views
                                 if (result == true)
                                 {
                                     CrossPermissions.Current.OpenAppSettings();//使用者按下確定則 系統進入設定頁面
-                                    return;
                                 }
+                                return;
                             }
                         }
-                        else
+                        if (storageStatus == PermissionStatus.Granted)
                         {
                             var photo = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
                             {
@@ -626,7 +626,7 @@ namespace TireInsightBLE.Views
                         {
                             if (Device.RuntimePlatform == Device.Android)
                             {
-                                await Xamarin.Essentials.Permissions.RequestAsync<Camera>();
+                                storageStatus = await Xamarin.Essentials.Permissions.RequestAsync<Camera>();
                                 if (storageStatus != PermissionStatus.Granted)
                                 {
                                    var result = await DisplayAlert(MultiLanguage.mainLan[(int)ConstantText.MainText.AddPictureCamera],  MultiLanguage.mainLan[(int)ConstantText.MainText.Permission_NoRead], MultiLanguage.mainLan[(int)ConstantText.MainText.YES], MultiLanguage.mainLan[(int)ConstantText.MainText.NO]);
@@ -647,7 +647,7 @@ namespace TireInsightBLE.Views
                                 return;
                             }
                         }
-                        else
+                        if (storageStatus == PermissionStatus.Granted)
                         {
                             var photo = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions()  //相片選項訂定
                             {
@@ -754,6 +754,7 @@ namespace TireInsightBLE.Views
             if (_myTimer != null)
             {
                 _myTimer.Stop();
+                timerUsed = false;
             }
             if (lbLearning.Text == MultiLanguage.mainLan[(int)ConstantText.MainText.Learning]
                 )
