@@ -205,7 +205,7 @@ namespace TireInsightBLE.Droid
             // Resetting the configuration to defaults keeps system font and display settings from
             // changing the layout.
             Configuration config = new Configuration();
-            config = @base.Resources.Configuration;
+            config.SetTo(@base.Resources.Configuration);
             config.SetToDefaults();
             Context newBase = @base.CreateConfigurationContext(config);
             base.AttachBaseContext(newBase);
@@ -214,9 +214,12 @@ namespace TireInsightBLE.Droid
         protected override void OnDestroy()
         {
             // The region has the same unique id and identifier as the one ranging was started
-            // with.
-            _beaconManager.StopMonitoringBeaconsInRegion(new Region("myRangingRegion", Identifier.Parse("b54adc00-67f9-11d9-9669-0800200c9a66"), null, null));
-            _beaconManager.StopRangingBeaconsInRegion(new Region("myRangingRegion", Identifier.Parse("b54adc00-67f9-11d9-9669-0800200c9a66"), null, null));
+            // with. A manager that was never made or bound has nothing to stop.
+            if (_beaconManager != null && _beaconManager.IsBound(this))
+            {
+                _beaconManager.StopMonitoringBeaconsInRegion(new Region("myRangingRegion", Identifier.Parse("b54adc00-67f9-11d9-9669-0800200c9a66"), null, null));
+                _beaconManager.StopRangingBeaconsInRegion(new Region("myRangingRegion", Identifier.Parse("b54adc00-67f9-11d9-9669-0800200c9a66"), null, null));
+            }
             BeaconOnDestroy();
             // Nulling it makes the next OnCreate build and bind a fresh manager.
             _beaconManager = null;

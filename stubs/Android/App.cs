@@ -51,6 +51,11 @@ namespace Android.Content.Res
         {
             FontScale = 1;
         }
+
+        public void SetTo(Configuration other)
+        {
+            FontScale = other.FontScale;
+        }
     }
 
     public class Resources
