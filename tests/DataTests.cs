@@ -61,7 +61,7 @@ namespace TireInsightBLE.Tests
         public void EveryRowTheCodeUsesHasATextInEveryLanguage()
         {
             string root = Path.GetFullPath(Path.Combine(System.AppContext.BaseDirectory, "../../../.."));
-            var rows = Directory.GetFiles(Path.Combine(root, "001_TireInsightBLE", "src"), "*.cs", SearchOption.AllDirectories)
+            var rows = Directory.GetFiles(Path.Combine(root, "TireInsightBLE", "src"), "*.cs", SearchOption.AllDirectories)
                 .SelectMany(file => Regex.Matches(File.ReadAllText(file), @"mainLan\[(\d+)\]").Select(m => int.Parse(m.Groups[1].Value)))
                 .Concat(System.Enum.GetValues(typeof(ConstantText.MainText)).Cast<int>())
                 .Concat(System.Enum.GetValues(typeof(LanguageContent)).Cast<int>())
