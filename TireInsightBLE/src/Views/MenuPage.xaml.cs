@@ -42,7 +42,7 @@ namespace TireInsightBLE.Views
                         else
                         {
                             GlobalVariables.carNew_page = MultiLanguage.mainLan[69];
-                            if (Device.RuntimePlatform == "Android")
+                            if (Device.RuntimePlatform == Device.Android)
                                 DependencyService.Get<IAltBeaconService>().StopScanning(); // 스캔 중지
                             await Navigation.PushAsync(new GaragePage(), false);
                         }
@@ -55,7 +55,7 @@ namespace TireInsightBLE.Views
                         else
                         {
                             GlobalVariables.carNew_page = MultiLanguage.mainLan[70];
-                            if (Device.RuntimePlatform == "Android")
+                            if (Device.RuntimePlatform == Device.Android)
                                 DependencyService.Get<IAltBeaconService>().StopScanning(); // 스캔 중지
                             await Navigation.PushAsync(new GaragePage(), false);
                         }

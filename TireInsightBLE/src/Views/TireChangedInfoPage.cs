@@ -59,7 +59,7 @@ namespace TireInsightBLE.Views
             InputTransparent = true,
             HorizontalOptions = LayoutOptions.Center,
             IsVisible = false,
-            Text = (Device.RuntimePlatform == "Android") ? (string)"0000000" : (string)"00000"
+            Text = Device.RuntimePlatform == Device.Android ? "0000000" : "00000"
         };
         private ImageButton btnSave = new ImageButton
         {
@@ -300,7 +300,7 @@ namespace TireInsightBLE.Views
             }
             if (movedFrameId.Count != movedFrameId.Distinct().Count() || movedFrameId.Count != AppData.WheelNumber)
             {
-                if (Device.RuntimePlatform == "Android")
+                if (Device.RuntimePlatform == Device.Android)
                 {
                     DependencyService.Get<IAndroidMsg>().ShortTime(TireInsightBLE.Models.MultiLanguage.mainLan[116]);
                 }
@@ -311,7 +311,7 @@ namespace TireInsightBLE.Views
             }
             else
             {
-                if (Device.RuntimePlatform == "Android")
+                if (Device.RuntimePlatform == Device.Android)
                 {
                     DependencyService.Get<IAndroidMsg>().ShortTime(TireInsightBLE.Models.MultiLanguage.mainLan[65]);
                 }
@@ -370,12 +370,12 @@ namespace TireInsightBLE.Views
             {
                 case GestureStatus.Running:
                     {
-                        if (Device.RuntimePlatform == "Android")
+                        if (Device.RuntimePlatform == Device.Android)
                         {
                             boxView.TranslationX += e.TotalX;
                             boxView.TranslationY += e.TotalY;
                         }
-                        else if (Device.RuntimePlatform == "iOS")
+                        else if (Device.RuntimePlatform == Device.iOS)
                         {
                             boxView.TranslationX = xCordinate[index] + e.TotalX;
                             boxView.TranslationY = yCordinate[index] + e.TotalY;
@@ -388,7 +388,7 @@ namespace TireInsightBLE.Views
                     break;
                 case GestureStatus.Completed:
                     {
-                        if (Device.RuntimePlatform == "iOS")
+                        if (Device.RuntimePlatform == Device.iOS)
                         {
                             xCordinate[index] = boxView.TranslationX;
                             yCordinate[index] = boxView.TranslationY;

@@ -112,7 +112,7 @@ namespace TireInsightBLE.Views
 				InputTransparent = true,
 				VerticalOptions = LayoutOptions.Center,
 				IsVisible = false,
-				Text = (Device.RuntimePlatform.Equals("Android")) ? "AAAAAAA" : "AAAAA",
+				Text = Device.RuntimePlatform == Device.Android ? "AAAAAAA" : "AAAAA",
 			};
 
 			labelSave = new Label
@@ -277,7 +277,7 @@ namespace TireInsightBLE.Views
         {
             if (second > 0)
             {
-                Vibration.Vibrate((double)200);
+                Vibration.Vibrate(200);
                 lbResult[deflationBtnId].Text = second-- + "\n" + MultiLanguage.mainLan[(int)ConstantText.MainText.Deflation_iD_Fail];
             }
             else
