@@ -124,15 +124,14 @@ namespace TireInsightBLE.Views
             }
             foreach (BoxView boxView in boxViewsList)
             {
-                View content = boxView as View;
-                content.BackgroundColor = Color.Transparent;
-                content.IsEnabled = false;
+                boxView.BackgroundColor = Color.Transparent;
+                boxView.IsEnabled = false;
             }
             // set sensor id
             UpdateSensorID();
             // set label string
-            lbSave.Text = TireInsightBLE.Models.MultiLanguage.mainLan[14];
-            lbLockHint.Text = TireInsightBLE.Models.MultiLanguage.mainLan[119];
+            lbSave.Text = MultiLanguage.mainLan[14];
+            lbLockHint.Text = MultiLanguage.mainLan[119];
             Content = TireChangedLayout(AppData.WheelNumber);
             BackgroundImageSource = "bg.jpg";
         }
@@ -234,9 +233,9 @@ namespace TireInsightBLE.Views
                 }
                 else
                 {
-                    await DisplayAlert(TireInsightBLE.Models.MultiLanguage.mainLan[9],
-                                       TireInsightBLE.Models.MultiLanguage.mainLan[115],
-                                       TireInsightBLE.Models.MultiLanguage.mainLan[12]);
+                    await DisplayAlert(MultiLanguage.mainLan[9],
+                                       MultiLanguage.mainLan[115],
+                                       MultiLanguage.mainLan[12]);
                 }
             }
             finally
@@ -302,22 +301,22 @@ namespace TireInsightBLE.Views
             {
                 if (Device.RuntimePlatform == Device.Android)
                 {
-                    DependencyService.Get<IAndroidMsg>().ShortTime(TireInsightBLE.Models.MultiLanguage.mainLan[116]);
+                    DependencyService.Get<IAndroidMsg>().ShortTime(MultiLanguage.mainLan[116]);
                 }
                 else
                 {
-                    DependencyService.Get<IiOSMsg>().ShowToast(TireInsightBLE.Models.MultiLanguage.mainLan[116], (1000.0));
+                    DependencyService.Get<IiOSMsg>().ShowToast(MultiLanguage.mainLan[116], 1000.0);
                 }
             }
             else
             {
                 if (Device.RuntimePlatform == Device.Android)
                 {
-                    DependencyService.Get<IAndroidMsg>().ShortTime(TireInsightBLE.Models.MultiLanguage.mainLan[65]);
+                    DependencyService.Get<IAndroidMsg>().ShortTime(MultiLanguage.mainLan[65]);
                 }
                 else
                 {
-                    DependencyService.Get<IiOSMsg>().ShowToast(TireInsightBLE.Models.MultiLanguage.mainLan[65], (1000.0));
+                    DependencyService.Get<IiOSMsg>().ShowToast(MultiLanguage.mainLan[65], 1000.0);
                 }
                 // Alter tire id
                 for (int sensorCount = 0; sensorCount < movedFrameId.Count; sensorCount++)
@@ -328,7 +327,7 @@ namespace TireInsightBLE.Views
                     DataBaseOper.StoreData(ref record);
                     await App.Database.SaveListViewItemAsync(record, StoreMode.Update);
                 }
-                Xamarin.Forms.MessagingCenter.Send<TireChangedInfoPage>(this, "ClearCarInfoResults");
+                MessagingCenter.Send(this, "ClearCarInfoResults");
             }
             movedResult.Clear();
             movedFrameId.Clear();
@@ -426,19 +425,19 @@ namespace TireInsightBLE.Views
 
         private void LockHint_SizeChanged(object sender, EventArgs e)
         {
-            View view = ((View)sender);
+            View view = (View)sender;
             lbLockHint.FontSize = FontSizer.CalculateMaxFontSize(lbLockHint, 10, 50, view.Width, view.Height / 2, true, false);
         }
 
         private void BtnSave_SizeChanged(object sender, EventArgs e)
         {
-            View view = ((View)sender);
+            View view = (View)sender;
             lbSave.FontSize = FontSizer.CalculateMaxFontSize(lbSave, 10, 50, view.Width, view.Height / 2, true, false);
         }
 
         private void BtnTireLeft_SizeChanged(object sender, EventArgs e)
         {
-            View view = ((View)sender);
+            View view = (View)sender;
             Dictionary<int, double> dic = new Dictionary<int, double>
             {
                 { 2, 1.4 },
@@ -509,7 +508,7 @@ namespace TireInsightBLE.Views
                 }
                 else
                 {
-                    positionColumn = ((int)Position.Right + 1);
+                    positionColumn = (int)Position.Right + 1;
                 }
                 if (carType == 2)
                 {
