@@ -411,7 +411,7 @@ namespace TireInsightBLE.Views
                 try
                 {
                     //(10062)學習元件0後另外7的ID碼重複問題
-                    switch (Regex.IsMatch(returnid.ToString(), @"^[0-9A-Fa-f]+$"))    //判斷是否為16進位表示  
+                    switch (Regex.IsMatch(returnid, @"^[0-9A-Fa-f]+$"))    //判斷是否為16進位表示  
                     {
                         case true:  //是16進位表示 false: 不是16進位表示
                             break;
@@ -679,12 +679,10 @@ namespace TireInsightBLE.Views
                 while (String.IsNullOrWhiteSpace(name) | nameConflict) //立即檢查 true 才進去
                 {
                     nameConflict = false;
-                    String returnName = await DisplayPromptAsync(MultiLanguage.mainLan[(int)ConstantText.MainText.WheelName],
+                    name = await DisplayPromptAsync(MultiLanguage.mainLan[(int)ConstantText.MainText.WheelName],
                         MultiLanguage.mainLan[(int)ConstantText.MainText.AddWheelName],
                         MultiLanguage.mainLan[(int)ConstantText.MainText.YES], MultiLanguage.mainLan[(int)ConstantText.MainText.NO]
                         , null);
-
-                    name = returnName;
                     if (name == null)
                     {
                         return;
@@ -843,23 +841,22 @@ namespace TireInsightBLE.Views
             {
                 Orientation = StackOrientation.Vertical,
             };
-            Grid duplicable = new Grid()
+            Grid grid = new Grid()
             {
                 Margin = new Thickness(10, 0, 10, 0)
             };
-            duplicable.ColumnDefinitions.Add(new ColumnDefinition { Width = 120 });
-            duplicable.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-            duplicable.ColumnDefinitions.Add(new ColumnDefinition { Width = 120 });
-            Grid layout2 = duplicable;
-            layout2.RowDefinitions.Add(new RowDefinition { Height = new GridLength(0.5, GridUnitType.Star) });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = 120 });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = 120 });
+            grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(0.5, GridUnitType.Star) });
             for (int i = 0; i < (carType / 2); i++)
             {
-                layout2.RowDefinitions.Add(new RowDefinition { Height = 155 });
+                grid.RowDefinitions.Add(new RowDefinition { Height = 155 });
             }
             //汽車種類是2或是8,車胎區域大小不同
             if (carType == 2)
             {
-                layout2.RowDefinitions.Add(new RowDefinition { Height = 155 });
+                grid.RowDefinitions.Add(new RowDefinition { Height = 155 });
                 Grid.SetColumn(carImage, 0);
                 Grid.SetColumnSpan(carImage, 3);
                 Grid.SetRowSpan(carImage, 1);
@@ -872,18 +869,18 @@ namespace TireInsightBLE.Views
                 Grid.SetRow(carImage, 0);
                 Grid.SetRowSpan(carImage, 2 + carType / 2);
             }
-            layout2.Children.Add(carImage);
+            grid.Children.Add(carImage);
 
-            layout2.RowDefinitions.Add(new RowDefinition { Height = 100 });
+            grid.RowDefinitions.Add(new RowDefinition { Height = 100 });
             Grid.SetColumnSpan(lbLearning, 3);
             Grid.SetRow(lbLearning, 0);
-            layout2.Children.Add(lbLearning);
+            grid.Children.Add(lbLearning);
 
             Grid.SetColumnSpan(btnLearning, 3);
             Grid.SetRow(btnLearning, 0);
-            layout2.Children.Add(btnLearning);
+            grid.Children.Add(btnLearning);
 
-            layout2.Children.Add(fontSizeBaseResult, 0, 2);
+            grid.Children.Add(fontSizeBaseResult, 0, 2);
             for (int i = 0; i < carType; i++)
             {
                 int column;
@@ -896,8 +893,8 @@ namespace TireInsightBLE.Views
                     row = 2;
                 else
                     row = 1 + i / 2;
-                layout2.Children.Add(btnId[i], column, row);
-                layout2.Children.Add(lbResult[i], column, row);
+                grid.Children.Add(btnId[i], column, row);
+                grid.Children.Add(lbResult[i], column, row);
             }
 
             //儲存與離開按鈕
@@ -906,12 +903,12 @@ namespace TireInsightBLE.Views
                 btnRow = 3;
             else
                 btnRow = 1 + carType / 2;
-            layout2.Children.Add(btnStore, 0, btnRow);
-            layout2.Children.Add(labelSave, 0, btnRow);
-            layout2.Children.Add(btnLeave, 2, btnRow);
-            layout2.Children.Add(labelExit, 2, btnRow);
+            grid.Children.Add(btnStore, 0, btnRow);
+            grid.Children.Add(labelSave, 0, btnRow);
+            grid.Children.Add(btnLeave, 2, btnRow);
+            grid.Children.Add(labelExit, 2, btnRow);
 
-            stackLayout.Children.Add(layout2);
+            stackLayout.Children.Add(grid);
             layout.Content = stackLayout;
             return layout;
         }
