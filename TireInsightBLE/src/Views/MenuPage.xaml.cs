@@ -32,9 +32,9 @@ namespace TireInsightBLE.Views
                 if (e.SelectedItem == null)
                     return;
 
-                switch ((int)((HomeMenuItem)e.SelectedItem).Id)
+                switch (((HomeMenuItem)e.SelectedItem).Id)
                 {
-                    case 0: //Garage             // 검삽일지
+                    case MenuItemType.Garage:             // 검삽일지
                         if (AppData.CarIsLocked == true)
                         {
                             await DisplayAlert(MultiLanguage.mainLan[9], MultiLanguage.mainLan[96], MultiLanguage.mainLan[12]);
@@ -47,7 +47,7 @@ namespace TireInsightBLE.Views
                             await Navigation.PushAsync(new GaragePage(), false);
                         }
                         break;
-                    case 1: //CarNew            // 차량정보
+                    case MenuItemType.CarNewItem:         // 차량정보
                         if (AppData.CarIsLocked == true)
                         {
                             await DisplayAlert(MultiLanguage.mainLan[9], MultiLanguage.mainLan[96], MultiLanguage.mainLan[12]);
@@ -60,7 +60,7 @@ namespace TireInsightBLE.Views
                             await Navigation.PushAsync(new GaragePage(), false);
                         }
                         break;
-                    case 2: //Close      // 종료
+                    case MenuItemType.CloseApp:           // 종료
                         var result1 = await DisplayAlert(MultiLanguage.mainLan[9], MultiLanguage.mainLan[16], MultiLanguage.mainLan[93], MultiLanguage.mainLan[94]);
 
                         if (result1 == true)
