@@ -179,13 +179,13 @@ namespace TireInsightBLE.Droid
 
         public List<string> BeaconReceiveData()
         {
-            List<string> BeaconData = new List<string>();
+            List<string> beaconData = new List<string>();
             // After a non-null result Id1 is cleared, so later calls pass an empty Id1 until the
             // next ranging callback fills it again.
-            if ((BeaconData = _beaconData.BeaconProcess(BluetoothAddress, Rssi, Id1, Id2, Id3)) != null)
+            if ((beaconData = _beaconData.BeaconProcess(BluetoothAddress, Rssi, Id1, Id2, Id3)) != null)
             {
                 Id1 = "";
-                return BeaconData;
+                return beaconData;
             }
             return null;
         }
