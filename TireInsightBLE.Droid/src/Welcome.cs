@@ -17,10 +17,10 @@ namespace TireInsightBLE.Droid
             var tmpItems = await App.Database.GetListViewItemAsync();
 
             // Only locked vehicles have their saved data reloaded; unlocked items are skipped.
-            tmpItems.ForEach(id =>
+            tmpItems.ForEach(vehicle =>
             {
-                if (id.CarIsLocked)
-                    Models.DataBaseOper.LoadData(id);
+                if (vehicle.CarIsLocked)
+                    Models.DataBaseOper.LoadData(vehicle);
             });
             // Runs only after the database list is read; Finish with NoHistory keeps Back from
             // returning here.

@@ -1010,9 +1010,9 @@ namespace TireInsightBLE.Views
                 else
                 {
                     List<ListViewItem> itemTemps = await App.Database.GetListViewItemAsync();
-                    itemTemps.ForEach(id =>
+                    itemTemps.ForEach(vehicle =>
                     {
-                        if (id.Name == name && id.ID != AppData.ID)
+                        if (vehicle.Name == name && vehicle.ID != AppData.ID)
                         {
                             nameConflict = true;
                         }

@@ -98,14 +98,14 @@ namespace TireInsightBLE.Views
 
                 if (deleteFlag)
                 {
-                    var note = e.SelectedItem as ListViewItem;
+                    var vehicle = e.SelectedItem as ListViewItem;
 
                     var result = await DisplayAlert(MultiLanguage.mainLan[74],
-                        MultiLanguage.mainLan[74]+"  \"" + note.Name + "\"",
+                        MultiLanguage.mainLan[74]+"  \"" + vehicle.Name + "\"",
                         MultiLanguage.mainLan[93], MultiLanguage.mainLan[94]);
                     if (result)
                     {
-                        await App.Database.DeleteListViewItemAsync(note);
+                        await App.Database.DeleteListViewItemAsync(vehicle);
                         listView.ItemsSource = await App.Database.GetListViewItemAsync();
                     }
                     else
@@ -241,12 +241,12 @@ namespace TireInsightBLE.Views
 
         private void BtnNewVehicle_SizeChanged(object sender, System.EventArgs e)
         {
-            var label = (View)sender;
+            var view = (View)sender;
 
             labelNewVehicle.FontSize = FontSizer.CalculateMaxFontSize(
                 labelNewVehicle,
                 10, 50,
-                label.Width, label.Height / 2.5, true, false);
+                view.Width, view.Height / 2.5, true, false);
 
             double size = labelNewVehicle.FontSize;
             labelDelete.FontSize = size;

@@ -692,9 +692,9 @@ namespace TireInsightBLE.Views
                         await DisplayAlert(MultiLanguage.mainLan[(int)ConstantText.MainText.Warning], MultiLanguage.mainLan[(int)ConstantText.MainText.NoEmpty], MultiLanguage.mainLan[(int)ConstantText.MainText.YES]);
                     }
                     List<ListViewItem> dataList = await App.Database.GetListViewItemAsync();
-                    dataList.ForEach(id =>
+                    dataList.ForEach(vehicle =>
                     {
-                        if (id.Name == name)
+                        if (vehicle.Name == name)
                         {
                             nameConflict = true;
                         }
