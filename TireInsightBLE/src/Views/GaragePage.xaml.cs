@@ -12,7 +12,7 @@ namespace TireInsightBLE.Views
     {
         private const int DefaultIdNum = 0;
         private bool deleteFlag = false;
-        private static int maxID = 0;
+        private static int maxID = DefaultIdNum;
         private readonly List<CarouselViewItem> carouselViewItems;
 
         public readonly Dictionary<string, int> dicWheelNumber = new Dictionary<string, int>()
@@ -54,7 +54,7 @@ namespace TireInsightBLE.Views
             {
                 listView.ItemsSource = await App.Database.GetListViewItemAsync();
 
-                maxID = 0;
+                maxID = DefaultIdNum;
                 foreach (var item in listView.ItemsSource)
                 {
                     int resultId = ((ListViewItem)item).ID;
