@@ -340,51 +340,51 @@ namespace TireInsightBLE.Views
         /// <param name="e"></param>
         private void GroupWheel_Changed(object sender, EventArgs e)
         {
-            int num;
+            int wheelIndex;
             if (AppData.TargetType == "Motocycle")
             {
                 if (frontWheel.IsChecked)
-                    num = 0;
+                    wheelIndex = 0;
                 else
-                    num = 1;
+                    wheelIndex = 1;
             }
             else if (frontWheel.IsChecked)
             {
-                num = 0;
+                wheelIndex = 0;
             }
             else if (rearWheel.IsChecked)
             {
-                num = 2;
+                wheelIndex = 2;
             }
             else if (a1Wheel.IsChecked)
             {
-                num = 4;
+                wheelIndex = 4;
             }
             else
             {
-                num = 6;
+                wheelIndex = 6;
             }
-            tempSlider.Value = wheelData[num, (int)CarSettingDataList.TemperatureValue];
-            lowSlider.Value = wheelData[num, (int)CarSettingDataList.LowPressureLimitationValue] / 6.895;
-            highSlider.Value = wheelData[num, (int)CarSettingDataList.HighPressureLimitationValue] / 6.895;
+            tempSlider.Value = wheelData[wheelIndex, (int)CarSettingDataList.TemperatureValue];
+            lowSlider.Value = wheelData[wheelIndex, (int)CarSettingDataList.LowPressureLimitationValue] / 6.895;
+            highSlider.Value = wheelData[wheelIndex, (int)CarSettingDataList.HighPressureLimitationValue] / 6.895;
             if (tempC.IsChecked)
-                lbTemperature.Text = wheelData[num, (int)CarSettingDataList.TemperatureValue].ToString("#");
+                lbTemperature.Text = wheelData[wheelIndex, (int)CarSettingDataList.TemperatureValue].ToString("#");
             else
-                lbTemperature.Text = (wheelData[num, (int)CarSettingDataList.TemperatureValue] * 1.8 + 32).ToString("#");
+                lbTemperature.Text = (wheelData[wheelIndex, (int)CarSettingDataList.TemperatureValue] * 1.8 + 32).ToString("#");
             if (unitkPa.IsChecked)
             {
-                lbLowPressure.Text = wheelData[num, (int)CarSettingDataList.LowPressureLimitationValue].ToString("#");
-                lbHighPressure.Text = wheelData[num, (int)CarSettingDataList.HighPressureLimitationValue].ToString("#");
+                lbLowPressure.Text = wheelData[wheelIndex, (int)CarSettingDataList.LowPressureLimitationValue].ToString("#");
+                lbHighPressure.Text = wheelData[wheelIndex, (int)CarSettingDataList.HighPressureLimitationValue].ToString("#");
             }
             else if (unitpsi.IsChecked)
             {
-                lbLowPressure.Text = (wheelData[num, (int)CarSettingDataList.LowPressureLimitationValue] / 6.895).ToString("#");
-                lbHighPressure.Text = (wheelData[num, (int)CarSettingDataList.HighPressureLimitationValue] / 6.895).ToString("#");
+                lbLowPressure.Text = (wheelData[wheelIndex, (int)CarSettingDataList.LowPressureLimitationValue] / 6.895).ToString("#");
+                lbHighPressure.Text = (wheelData[wheelIndex, (int)CarSettingDataList.HighPressureLimitationValue] / 6.895).ToString("#");
             }
             else
             {
-                lbLowPressure.Text = (wheelData[num, (int)CarSettingDataList.LowPressureLimitationValue] * 0.01).ToString("0.00");
-                lbHighPressure.Text = (wheelData[num, (int)CarSettingDataList.HighPressureLimitationValue] * 0.01).ToString("0.00");
+                lbLowPressure.Text = (wheelData[wheelIndex, (int)CarSettingDataList.LowPressureLimitationValue] * 0.01).ToString("0.00");
+                lbHighPressure.Text = (wheelData[wheelIndex, (int)CarSettingDataList.HighPressureLimitationValue] * 0.01).ToString("0.00");
             }
         }
         /// <summary>
